@@ -1,0 +1,34 @@
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(validOn: AttributeTargets.Class | AttributeTargets.Event | AttributeTargets.Field | AttributeTargets.GenericParameter | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.ReturnValue, AllowMultiple = false, Inherited = false)]
+    internal sealed partial class NullableAttribute : Attribute
+    {
+        /// <summary>
+        /// A single byte becomes a one-element array, so NullableFlags is always an array.
+        /// </summary>
+        public NullableAttribute(byte @as)
+        {
+            this.NullableFlags = new byte[] { @as };
+        }
+
+        /// <summary>
+        /// The array is stored as passed, without copying, one flag per nullable position.
+        /// </summary>
+        public NullableAttribute(byte[] @as)
+        {
+            this.NullableFlags = @as;
+        }
+    }
+
+    [AttributeUsage(validOn: AttributeTargets.Class | AttributeTargets.Delegate | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Struct, AllowMultiple = false, Inherited = false)]
+    internal sealed partial class NullableContextAttribute : Attribute
+    {
+        /// <summary>
+        /// One flag sets the default nullability for every member of the annotated type or method.
+        /// </summary>
+        public NullableContextAttribute(byte @as)
+        {
+            this.Flag = @as;
+        }
+    }
+}
