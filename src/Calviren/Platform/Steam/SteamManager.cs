@@ -7,7 +7,6 @@ using AOT;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Steamworks;
-using UnityCommons;
 using UnityEngine;
 using UnityEngine.Scripting;
 

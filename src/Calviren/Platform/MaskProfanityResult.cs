@@ -1,0 +1,8 @@
+namespace Calviren.Platform
+{
+    public struct MaskProfanityResult
+    {
+        public string OriginalString;
+        public string ResultString;
+    }
+}

@@ -1,0 +1,4 @@
+namespace Calviren.Platform
+{
+    public abstract record NativeUserID : NativeID;
+}

@@ -1,0 +1,7 @@
+namespace Calviren.Platform
+{
+    public enum PlatformErrorCode
+    {
+        FailedToRetrieveNetworkToken
+    }
+}

@@ -1,0 +1,37 @@
+namespace Calviren.Platform
+{
+    public enum PlatformLanguage
+    {
+        Unknown,
+        Arabic,
+        Bulgarian,
+        ChineseSimplified,
+        ChineseTraditional,
+        Czech,
+        Danish,
+        Dutch,
+        English,
+        Finnish,
+        French,
+        German,
+        Greek,
+        Hungarian,
+        Indonesian,
+        Italian,
+        Japanese,
+        Korean,
+        Norwegian,
+        Polish,
+        Portuguese,
+        PortugueseBrazil,
+        Romanian,
+        Russian,
+        Spanish,
+        SpanishLatinAmerica,
+        Swedish,
+        Thai,
+        Turkish,
+        Ukrainian,
+        Vietnamese
+    }
+}

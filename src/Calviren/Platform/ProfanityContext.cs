@@ -1,0 +1,10 @@
+namespace Calviren.Platform
+{
+    public enum ProfanityContext
+    {
+        GeneralChat,
+        Name,
+        ChatRoomName,
+        Login
+    }
+}

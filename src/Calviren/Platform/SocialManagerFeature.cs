@@ -1,0 +1,12 @@
+namespace Calviren.Platform
+{
+    public enum SocialManagerFeature
+    {
+        Activity,
+        Friends,
+        BlockList,
+        UserActivitySupport,
+        Profiles,
+        GameInvitesWithOverlay
+    }
+}

@@ -1,0 +1,4 @@
+namespace Calviren.Platform
+{
+    public delegate void SocialUserEventHandler(ISocialManager sender, SocialUserEventType eventType);
+}

@@ -1,0 +1,9 @@
+namespace Calviren.Platform
+{
+    public enum SocialUserEventType
+    {
+        LoggedIn,
+        WillLogOut,
+        LoggedOut
+    }
+}
