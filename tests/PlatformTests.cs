@@ -218,6 +218,7 @@ namespace Calviren.Platform.Steam.Tests
             Assert.Contains($"[Steam] Got App ID: {AppID}", lines);
             Assert.Contains("[Steam][Platform] Got user stats with result k_EResultOK", lines);
             Assert.Contains("Error: [Steam][Platform] The app defines no achievement named GONE.", lines);
+            Assert.Contains("Warning: [Steam][Platform] Failed to get achievement GONE.", lines);
             Assert.Contains("Warning: [Steam][Platform] Achievement WIN was configured on Steam but lacks a definition!", lines);
         }
 
