@@ -16,6 +16,9 @@ namespace Steamworks
             public string Name;
             public EFriendFlags Relationship;
             internal bool LookedUp;
+
+            /// <summary>A friend's name is known here, another user's once looked up.</summary>
+            internal bool NameKnown => LookedUp || Relationship == EFriendFlags.k_EFriendFlagImmediate;
         }
 
         public class Clan
@@ -111,11 +114,12 @@ namespace Steamworks
         /// <summary>Starts an asynchronous call whose result reaches its CallResult through RunCallbacks.</summary>
         internal static SteamAPICall_t Complete(object result)
         {
+            var call = NewHandle();
             lock (Gate)
             {
-                CallResults[++_lastHandle] = result;
-                return new SteamAPICall_t(_lastHandle);
+                CallResults[call] = result;
             }
+            return new SteamAPICall_t(call);
         }
 
         internal static void Listen(object owner, Action<object> handler)

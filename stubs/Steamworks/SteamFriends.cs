@@ -50,7 +50,7 @@ namespace Steamworks
         public static bool RequestUserInformation(CSteamID steamIDUser, bool bRequireNameOnly)
         {
             var user = C.FindUser(steamIDUser.m_SteamID);
-            if (user == null || user.LookedUp || user.Relationship == EFriendFlags.k_EFriendFlagImmediate)
+            if (user == null || user.NameKnown)
                 return false;
             user.LookedUp = true;
             C.Post(new PersonaStateChange_t { m_ulSteamID = user.ID, m_nChangeFlags = EPersonaChange.k_EPersonaChangeName });
@@ -60,7 +60,7 @@ namespace Steamworks
         public static string GetFriendPersonaName(CSteamID steamIDFriend)
         {
             var user = C.FindUser(steamIDFriend.m_SteamID);
-            return user != null && (user.LookedUp || user.Relationship == EFriendFlags.k_EFriendFlagImmediate) ? user.Name : "[unknown]";
+            return user != null && user.NameKnown ? user.Name : "[unknown]";
         }
     }
 }
