@@ -8,17 +8,17 @@ namespace System.Runtime.CompilerServices
         /// <summary>
         /// A single byte becomes a one-element array, so NullableFlags is always an array.
         /// </summary>
-        public NullableAttribute(byte @as)
+        public NullableAttribute(byte flag)
         {
-            this.NullableFlags = new byte[] { @as };
+            this.NullableFlags = new byte[] { flag };
         }
 
         /// <summary>
         /// The array is stored as passed, without copying, one flag per nullable position.
         /// </summary>
-        public NullableAttribute(byte[] @as)
+        public NullableAttribute(byte[] flags)
         {
-            this.NullableFlags = @as;
+            this.NullableFlags = flags;
         }
     }
 
@@ -30,9 +30,9 @@ namespace System.Runtime.CompilerServices
         /// <summary>
         /// One flag sets the default nullability for every member of the annotated type or method.
         /// </summary>
-        public NullableContextAttribute(byte @as)
+        public NullableContextAttribute(byte flag)
         {
-            this.Flag = @as;
+            this.Flag = flag;
         }
     }
 }
