@@ -237,7 +237,7 @@ namespace Calviren.Platform.Steam
 
             if (IndexOfAchievementData(param.m_rgchAchievementName) == -1)
             {
-                SteamLogger.LogWarn($"Steam achieved an achievement that lacked a definition!", Domain.Platform);
+                SteamLogger.LogWarn("Steam achieved an achievement that lacked a definition!", Domain.Platform);
             }
         }
 

@@ -452,7 +452,7 @@ namespace Calviren.Platform.Steam
 			var sourceSteamUser = parameters.SourceUserID as SteamUserID;
 			// The output buffer is sized as the UTF-8 byte count plus one for the terminator. For
 			// example, "héllo" is 6 bytes, so the buffer is 7.
-			var filteredText = SteamUtils.FilterText(
+			SteamUtils.FilterText(
 				context,
 				sourceSteamUser != null && sourceSteamUser.Valid ? new CSteamID(sourceSteamUser.Value) : CSteamID.Nil,
 				originalString,
