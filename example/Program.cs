@@ -1,5 +1,5 @@
 // The game's part, and no more: a client set as running, the game's settings and definitions, then
-// each job of the library in turn, printing what it gives back.
+// each part of the library in turn, printing what it gives back.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
