@@ -89,18 +89,13 @@ namespace Calviren.Platform
         protected abstract NativeDLCID GetNativeDLCID(IDLCDefinition dlc);
 
         /// <summary>
-        /// A LocalUserID unique in this manager. A native user already registered keeps its own.
+        /// A LocalUserID unique in this manager.
         /// </summary>
-        protected LocalUserID GenerateLocalID(NativeUserID nativeID)
-        {
-            var registered = _users.OfType<NativeLocalUser>().FirstOrDefault(user => user.NativeID == nativeID);
-            return registered?.LocalID ?? new LocalUserID(++_lastLocalID);
-        }
+        protected LocalUserID GenerateLocalID(NativeUserID nativeID) => new LocalUserID(++_lastLocalID);
 
         protected void RegisterLocalUser(NativeLocalUser user)
         {
-            if (!_users.Contains(user))
-                _users.Add(user);
+            _users.Add(user);
             if (user.IsPrimary)
                 PrimaryUser = user;
         }
@@ -110,7 +105,7 @@ namespace Calviren.Platform
         /// </summary>
         protected ILocalUser CreateNewLocalUser()
         {
-            var user = new LocalUser(new LocalUserID(++_lastLocalID));
+            var user = new LocalUser(GenerateLocalID(null));
             _users.Add(user);
             return user;
         }
